@@ -149,6 +149,7 @@ namespace XTagger.DAL
 
         public void BackupDB(String path)
         {
+            File.Copy(DataFileName, path, true);
         }
 
         /// <summary>
@@ -729,14 +730,13 @@ namespace XTagger.DAL
             searchDictionary.Add("CREATION_DATETIME", fileMetaSystemInfo.CreationDateTime.ToString("s"));
             searchDictionary.Add("LASTACCESS_DATETIME", fileMetaSystemInfo.LastAccessDateTime.ToString("s"));
             searchDictionary.Add("LASTWRITE_DATETIME", fileMetaSystemInfo.LastWriteDateTime.ToString("s"));
-            // NAME and PATH are quoted with single quotes by the insert, so single quotes are
-            // doubled here.
-            searchDictionary.Add("NAME", fileMetaSystemInfo.Name.Replace("'", "''"));
+            // Values are bound as parameters by the insert, so NAME and PATH are stored as they are.
+            searchDictionary.Add("NAME", fileMetaSystemInfo.Name);
             // A null Path is replaced by an empty string on the caller's object as well, so later
             // reads of it do not fail.
             if (fileMetaSystemInfo.Path == null)
                 fileMetaSystemInfo.Path = String.Empty;
-            searchDictionary.Add("PATH", fileMetaSystemInfo.Path.Replace("'", "''"));
+            searchDictionary.Add("PATH", fileMetaSystemInfo.Path);
             // GetType is compared exactly, so only DirectoryMeta itself, not a subclass, is stored
             // as a folder. Files leave ISDIRECTORY to the column default.
             if (fileMetaSystemInfo.GetType() == typeof(DirectoryMeta))
@@ -779,8 +779,11 @@ namespace XTagger.DAL
 
         public bool deleteFile(FileMetaSystemInfo fileMetaSystemInfo)
         {
-
-            throw new Exception("deleteFile not implemented"); 
+            SQLiteDatabase dbModify = new SQLiteDatabase(ConnStr);
+            dbModify.Delete("FILE", String.Format("{0}.{1} = {2}", "FILE", "FILE_ID", fileMetaSystemInfo.Id));
+            dbModify.Delete("FILE_TAG", String.Format("{0}.{1} = {2}", "FILE_TAG", "FILE_ID", fileMetaSystemInfo.Id));
+            dbModify.Delete("AUTO_TAG", String.Format("{0}.{1} = {2}", "AUTO_TAG", "DIR_ID", fileMetaSystemInfo.Id));
+            return true;
         }
 
 
@@ -794,7 +797,7 @@ namespace XTagger.DAL
             SQLiteDatabase dbExec = new SQLiteDatabase(ConnStr);
 
             Dictionary<string, string> searchDictionary = new Dictionary<string, string>();
-            searchDictionary.Add("NAME", quickSearch.Name.Replace("'", "''"));
+            searchDictionary.Add("NAME", quickSearch.Name);
             searchDictionary.Add("POSITION", quickSearch.Position.ToString());
             searchDictionary.Add("TOOLBAR", quickSearch.Toolbar.ToString());
             int id;
@@ -893,7 +896,7 @@ namespace XTagger.DAL
             SQLiteDatabase dbExec = inDB == null ? new SQLiteDatabase(ConnStr) : inDB;
 
             Dictionary<string, string> searchDictionary = new Dictionary<string, string>();
-            searchDictionary.Add("NAME", EscapeSql(newTag.Name, "'"));
+            searchDictionary.Add("NAME", newTag.Name);
             searchDictionary.Add("ISGENERATED", newTag.IsGenerated.ToString());
             searchDictionary.Add("COLOR", newTag.Color.ToString());
             
@@ -978,9 +981,9 @@ namespace XTagger.DAL
             modifyDictionary.Add("CREATION_DATETIME", fileMetaSystemInfo.CreationDateTime.ToString("s"));
             modifyDictionary.Add("LASTACCESS_DATETIME", fileMetaSystemInfo.LastAccessDateTime.ToString("s"));
             modifyDictionary.Add("LASTWRITE_DATETIME", fileMetaSystemInfo.LastWriteDateTime.ToString("s"));
-            modifyDictionary.Add("NAME", fileMetaSystemInfo.Name.Replace("'", "''"));
-            // Unlike NewFile, a null Path is not replaced here and throws.
-            modifyDictionary.Add("PATH", fileMetaSystemInfo.Path.Replace("'", "''"));
+            modifyDictionary.Add("NAME", fileMetaSystemInfo.Name);
+            // Unlike NewFile, a null Path is not replaced here.
+            modifyDictionary.Add("PATH", fileMetaSystemInfo.Path);
             if (fileMetaSystemInfo.GetType() == typeof(DirectoryMeta))
                 modifyDictionary.Add("ISDIRECTORY", "1");
             try
@@ -1033,7 +1036,7 @@ namespace XTagger.DAL
             SQLiteDatabase dbModify = new SQLiteDatabase(ConnStr);
 
             Dictionary<string, string> modifyDictionary = new Dictionary<string, string>();
-            modifyDictionary.Add("NAME", quickSearch.Name.Replace("'", "''"));
+            modifyDictionary.Add("NAME", quickSearch.Name);
             modifyDictionary.Add("POSITION", quickSearch.Position.ToString());
             modifyDictionary.Add("TOOLBAR", quickSearch.Toolbar.ToString());
 
@@ -1115,7 +1118,7 @@ namespace XTagger.DAL
             SQLiteDatabase dbModify = new SQLiteDatabase(ConnStr);
 
             Dictionary<string, string> modifyDictionary = new Dictionary<string, string>();
-            modifyDictionary.Add("NAME", EscapeSql(tag.Name, "'"));
+            modifyDictionary.Add("NAME", tag.Name);
             modifyDictionary.Add("COLOR", tag.Color.ToString());
             modifyDictionary.Add("ISGENERATED", tag.IsGenerated.ToString());
             
@@ -1262,7 +1265,7 @@ namespace XTagger.DAL
         {
             SQLiteDatabase dbModify = new SQLiteDatabase(ConnStr);
 
-            Dictionary<string, string> modifyDictionary = new Dictionary<string, string>() { { "SERIAL", EscapeSql(input, "'") }, { "CREATION_DATE", DateTime.Now.ToString("s") } };
+            Dictionary<string, string> modifyDictionary = new Dictionary<string, string>() { { "SERIAL", input }, { "CREATION_DATE", DateTime.Now.ToString("s") } };
 
             try
             {
@@ -1282,7 +1285,7 @@ namespace XTagger.DAL
         {
             SQLiteDatabase dbExec = inDB==null?new SQLiteDatabase(ConnStr):inDB;
 
-            Dictionary<string, string> searchDictionary = new Dictionary<string, string>() { { "NOTE", EscapeSql(note.Text, "'") } };
+            Dictionary<string, string> searchDictionary = new Dictionary<string, string>() { { "NOTE", note.Text } };
             
             int id;
             try
@@ -1406,7 +1409,7 @@ namespace XTagger.DAL
             SQLiteDatabase dbModify = inDB == null ? new SQLiteDatabase(ConnStr) : inDB;
 
             Dictionary<string, string> modifyDictionary = new Dictionary<string, string>();
-            modifyDictionary.Add("NOTE", EscapeSql(note.Text, "'"));
+            modifyDictionary.Add("NOTE", note.Text);
             try
             {
                 if (dbModify.Update("NOTE", modifyDictionary, String.Format("{0}.{1} = {2}", "NOTE", "NOTE_ID", note.Id)))

@@ -1,0 +1,9 @@
+namespace XTagger.DAL
+{
+    /// <summary>
+    /// A catalogued file.
+    /// </summary>
+    public class FileMeta : FileMetaSystemInfo
+    {
+    }
+}
