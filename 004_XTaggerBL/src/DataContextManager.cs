@@ -36,7 +36,9 @@ namespace X_Tagger.BL
 
         public DataContext createNewDataContext()
         {
-            return new DataContext(true);
+            DataContext context = new DataContext(true);
+            dataContextList.Add(context);
+            return context;
         }
 
         /// <summary>
