@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace WPFUserControls
+{
+    /// <summary>
+    /// Minimizes the window (Search binds its Command).
+    /// </summary>
+    public class MinimizeBtn : Button
+    {
+        public MinimizeBtn()
+        {
+            Content = "_";
+        }
+    }
+}
