@@ -1,0 +1,10 @@
+// Stand-in for the Windows shell library: a file on the file system.
+namespace Microsoft.WindowsAPICodePack.Shell
+{
+    public class ShellFile : ShellObject
+    {
+        internal ShellFile(string parsingName) : base(parsingName)
+        {
+        }
+    }
+}

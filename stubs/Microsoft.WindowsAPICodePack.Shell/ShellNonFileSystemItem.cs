@@ -1,0 +1,11 @@
+// Stand-in for the Windows shell library: a virtual item. Only a path exists here, so none is ever
+// made; the parts test for the type.
+namespace Microsoft.WindowsAPICodePack.Shell
+{
+    public class ShellNonFileSystemItem : ShellObject
+    {
+        private ShellNonFileSystemItem() : base(null)
+        {
+        }
+    }
+}
