@@ -6,5 +6,10 @@ namespace Microsoft.WindowsAPICodePack.Shell
         internal ShellFile(string parsingName) : base(parsingName)
         {
         }
+
+        public static ShellFile FromFilePath(string path)
+        {
+            return new ShellFile(path);
+        }
     }
 }
