@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Navigation;
 using System.Windows.Forms;
 using XTagger.DAL;
-using XTagger.BL;
+using X_Tagger.BL;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using Microsoft.WindowsAPICodePack.Shell;

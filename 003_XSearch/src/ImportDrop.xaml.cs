@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Microsoft.WindowsAPICodePack.Shell;
-using Microsoft.WindowsAPICodePack.Dialogs;
 using XTagger.DAL;
 
 namespace X_Search

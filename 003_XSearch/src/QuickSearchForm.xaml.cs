@@ -1,19 +1,9 @@
 #region Using Directives
 
-using X_Tagger.BL.Enums;
-using X_Search.Model.BO;
 using System.Windows.Forms;
-using X_Tagger.Utilities;
-using X_Search.Dialogs;
 using System.Windows.Controls.Primitives;
 using System.Windows;
-using X_Search.Util;
-using X_Tagger.BL.Interfaces;
-using X_Tagger.BL.BO;
-using X_Tagger.Utilities.Helpers;
-using X_Tagger.BL.Actions;
 using System.Windows.Controls;
-using X_Tagger.DAL;
 using X_Tagger.BL;
 using System.Windows.Threading;
 using System.Security.AccessControl;

@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using WPFUserControls;
 using Microsoft.WindowsAPICodePack.Shell;
-using XTagger.BL;
+using X_Tagger.BL;
 using XTagger.DAL;
 using System.Runtime.InteropServices.ComTypes;
 
