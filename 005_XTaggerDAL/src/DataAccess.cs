@@ -779,10 +779,14 @@ namespace XTagger.DAL
 
         public bool deleteFile(FileMetaSystemInfo fileMetaSystemInfo)
         {
-            SQLiteDatabase dbModify = new SQLiteDatabase(ConnStr);
-            dbModify.Delete("FILE", String.Format("{0}.{1} = {2}", "FILE", "FILE_ID", fileMetaSystemInfo.Id));
-            dbModify.Delete("FILE_TAG", String.Format("{0}.{1} = {2}", "FILE_TAG", "FILE_ID", fileMetaSystemInfo.Id));
-            dbModify.Delete("AUTO_TAG", String.Format("{0}.{1} = {2}", "AUTO_TAG", "DIR_ID", fileMetaSystemInfo.Id));
+            // Removes the row with its tag and auto tag links.
+            using (SQLiteConnection conn = new SQLiteConnection(ConnStr))
+            using (SQLiteCommand cmd = new SQLiteCommand("delete from FILE_TAG where FILE_ID = @id; delete from AUTO_TAG where DIR_ID = @id; delete from FILE where FILE_ID = @id;", conn))
+            {
+                cmd.Parameters.AddWithValue("@id", fileMetaSystemInfo.Id);
+                conn.Open();
+                cmd.ExecuteNonQuery();
+            }
             return true;
         }
 
