@@ -10,6 +10,7 @@ namespace WPFUserControls
         public CloseBtn()
         {
             Content = "X";
+            ClickMode = ClickMode.Press;
         }
     }
 }

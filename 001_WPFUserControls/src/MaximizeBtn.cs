@@ -10,6 +10,7 @@ namespace WPFUserControls
         public MaximizeBtn()
         {
             Content = "[ ]";
+            ClickMode = ClickMode.Press;
         }
     }
 }

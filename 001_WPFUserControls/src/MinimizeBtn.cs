@@ -10,6 +10,7 @@ namespace WPFUserControls
         public MinimizeBtn()
         {
             Content = "_";
+            ClickMode = ClickMode.Press;
         }
     }
 }

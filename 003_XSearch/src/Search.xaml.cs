@@ -92,6 +92,9 @@ namespace X_Search
         {
 
             InitializeComponent();
+            this.onTagDropPopup.CustomPopupPlacementCallback = onTagDropPopupPlacementCB;
+            this.saveCancelPopup.CustomPopupPlacementCallback = saveCancelPopupPlacementCB;
+            this.operationsGrid.CustomPopupPlacementCallback = OperationsGridCustomPlacement;
 
             // Windows Forms interop is enabled before any hosted explorer browser is used, so
             // keyboard messages reach those controls.

@@ -57,5 +57,10 @@ namespace XTagger.DAL
         {
             return Name == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(Name);
         }
+
+        public override string ToString()
+        {
+            return Name;
+        }
     }
 }
