@@ -1,4 +1,6 @@
 // Stand-in for the Windows shell library: a folder enumerates the files and folders it holds.
+// Like the shell, it lists no hidden entries, and a folder that cannot be read lists nothing.
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -14,7 +16,20 @@ namespace Microsoft.WindowsAPICodePack.Shell
 
         public IEnumerator<ShellObject> GetEnumerator()
         {
-            return Directory.EnumerateFileSystemEntries(ParsingName).Select(FromParsingName).GetEnumerator();
+            List<ShellObject> entries = new List<ShellObject>();
+            try
+            {
+                entries = new DirectoryInfo(ParsingName).EnumerateFileSystemInfos()
+                    .Where(entry => (entry.Attributes & FileAttributes.Hidden) == 0)
+                    .Select(entry => FromParsingName(entry.FullName)).ToList();
+            }
+            catch (UnauthorizedAccessException)
+            {
+            }
+            catch (IOException)
+            {
+            }
+            return entries.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()

@@ -1,5 +1,6 @@
 // Stand-in for the Windows shell library: fills the explorer browser's list. Every change goes
-// through the list's Dispatcher in call order, as results are added from a worker thread.
+// through the list's Dispatcher in call order, as results are added from a worker thread. A folder
+// opened from the list keeps the listing shown before it, for Back.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -12,6 +13,7 @@ namespace Microsoft.WindowsAPICodePack.Shell.ExplorerBrowser
     {
         private readonly ListBox _list;
         private readonly ObservableCollection<ShellObject> _items = new ObservableCollection<ShellObject>();
+        private readonly Stack<List<ShellObject>> _history = new Stack<List<ShellObject>>();
 
         internal ExplorerBrowserControl(ListBox list)
         {
@@ -48,7 +50,11 @@ namespace Microsoft.WindowsAPICodePack.Shell.ExplorerBrowser
 
         public void clearResults()
         {
-            Post(() => _items.Clear());
+            Post(() =>
+            {
+                _history.Clear();
+                _items.Clear();
+            });
         }
 
         /// <summary>
@@ -59,10 +65,39 @@ namespace Microsoft.WindowsAPICodePack.Shell.ExplorerBrowser
             List<ShellObject> items = ((IEnumerable<ShellObject>)shellObject).ToList();
             Post(() =>
             {
-                _items.Clear();
-                foreach (ShellObject item in items)
-                    _items.Add(item);
+                _history.Clear();
+                Show(items);
             });
+        }
+
+        /// <summary>
+        /// Shows the items of a folder or library opened from the list; Back returns to the
+        /// listing shown before it.
+        /// </summary>
+        internal void Open(ShellObject shellObject)
+        {
+            List<ShellObject> items = ((IEnumerable<ShellObject>)shellObject).ToList();
+            Post(() =>
+            {
+                _history.Push(_items.ToList());
+                Show(items);
+            });
+        }
+
+        internal void Back()
+        {
+            Post(() =>
+            {
+                if (_history.Count > 0)
+                    Show(_history.Pop());
+            });
+        }
+
+        private void Show(List<ShellObject> items)
+        {
+            _items.Clear();
+            foreach (ShellObject item in items)
+                _items.Add(item);
         }
 
         public void Invalidate()
