@@ -10,11 +10,11 @@ namespace X_Search
 {
     static class AppAccess
     {
-        private static string activation = @"http://app.productsite.example/Validation/Activate?input={0}";
-        private static string currentVersion = @"http://app.productsite.example/validation/currentversion";
+        private static string activation = Properties.Settings.Default.ServiceAddress + "Validation/Activate?input={0}";
+        private static string currentVersion = Properties.Settings.Default.ServiceAddress + "validation/currentversion";
         private static string downloadPage = @"http://productsite.example/Product#download";
         private static string tutorial = @"http://productsite.example/tutorial/Concepts";
-        private static string error = @"http://app.productsite.example/Error/Add?message={0}&stack={1}";
+        private static string error = Properties.Settings.Default.ServiceAddress + "Error/Add?message={0}&stack={1}";
         public static bool Activate(string input)
         {
             return GetWebResponse(string.Format(activation, Uri.EscapeDataString(input ?? string.Empty))).Contains("\"Valid\":true");
