@@ -70,7 +70,9 @@ namespace X_Import
                 return;
             }
 
-            tResult result = e.Result as tResult;
+            // A failed scan leaves no result (reading Result would rethrow its error), so the list
+            // stays empty.
+            tResult result = e.Error == null ? e.Result as tResult : null;
             if (result == null)
             {
                 return;
@@ -281,8 +283,9 @@ namespace X_Import
                             foreach (var item in subSystemFolder)
                             {
                                 if (!files.Exists(f => f.ParsingName == item.ParsingName)) { files.Add(item); }
-                                if (!exts.Contains(subSystemFolder.Properties.System.ItemType.Value.ToLowerInvariant()))
-                                { exts.Add(subSystemFolder.Properties.System.ItemType.Value.ToLowerInvariant()); }
+                                if (item.Properties.System.ItemType.Value != null
+                                    && !exts.Contains(item.Properties.System.ItemType.Value.ToLowerInvariant()))
+                                { exts.Add(item.Properties.System.ItemType.Value.ToLowerInvariant()); }
 
                             }
                         }
