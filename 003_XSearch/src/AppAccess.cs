@@ -42,9 +42,9 @@ namespace X_Search
             try
             {
                 var currentMajorVersion = GetWebResponse(currentVersion).Trim('"');
-                var currentMinorVersion = string.Concat(currentMajorVersion.Split('.'));
-                var thisVersion = string.Concat(Application.ResourceAssembly.GetName().Version.ToString().Split('.'));
-                if (int.Parse(currentMinorVersion) > int.Parse(thisVersion))
+                var currentMinorVersion = new Version(currentMajorVersion);
+                var thisVersion = Application.ResourceAssembly.GetName().Version;
+                if (currentMinorVersion > thisVersion)
                 {
                     return true;
                 }

@@ -68,13 +68,13 @@ namespace X_Search
             if (qs == null) return;
             
             // Positions are set from the current list indexes, so the two entries swap: with
-            // selection at 3, it gets 2 and the one above gets 4.
+            // selection at 3, it gets 2 and the one above gets 3.
             qs.Position = qsLV.SelectedIndex - 1;
 
             QuickSearch qsUp = qsLV.Items.GetItemAt(qsLV.SelectedIndex - 1) as QuickSearch;
             if (qsUp == null) return;
 
-            qsUp.Position = qsLV.SelectedIndex + 1;
+            qsUp.Position = qsLV.SelectedIndex;
 
             // Sort orders by QuickSearch's own comparison; the swap only shows if that comparison
             // uses Position.
@@ -93,13 +93,13 @@ namespace X_Search
             QuickSearch qs = qsLV.SelectedItem as QuickSearch;
             if (qs == null) return;
             
-            // Mirror of the up move: with selection at 3, it gets 4 and the one below gets 2.
+            // Mirror of the up move: with selection at 3, it gets 4 and the one below gets 3.
             qs.Position = qsLV.SelectedIndex + 1;
 
             QuickSearch qsDown = qsLV.Items.GetItemAt(qsLV.SelectedIndex + 1) as QuickSearch;
             if (qsDown == null) return;
 
-            qsDown.Position = qsLV.SelectedIndex - 1;
+            qsDown.Position = qsLV.SelectedIndex;
             
             _qsList.Sort();
             qsLV.Items.Refresh();

@@ -120,7 +120,7 @@ namespace X_Search
             // 40 high gives -(100-40)/2 = -30.
             double verticalAlignment = -(popupSize.Height - targetSize.Height) / 2;
             CustomPopupPlacement placement1 =
-                    new CustomPopupPlacement(new Point(-popupSize.Width, verticalAlignment - offset.Y),
+                    new CustomPopupPlacement(new Point(-popupSize.Width - offset.X, verticalAlignment - offset.Y),
                                              PopupPrimaryAxis.Horizontal);
 
             // Returning the same placement twice means WPF has no other position to fall back to,
@@ -132,7 +132,7 @@ namespace X_Search
         {
             double verticalAlignment = -(popupSize.Height - targetSize.Height) / 2;
             CustomPopupPlacement placement1 =
-                    new CustomPopupPlacement(new Point(targetSize.Width - offset.X, verticalAlignment + offset.Y),
+                    new CustomPopupPlacement(new Point(targetSize.Width - offset.X, verticalAlignment - offset.Y),
                                              PopupPrimaryAxis.Horizontal);
 
             return new[] { placement1, placement1 };

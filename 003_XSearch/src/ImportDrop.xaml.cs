@@ -68,6 +68,7 @@ namespace X_Search
                     import.StartInfo.FileName = "X-Import";
                     import.StartInfo.Arguments = "\"" + path + "\"";
                     import.Start();
+                    import.Dispose();
 
                 }
             }

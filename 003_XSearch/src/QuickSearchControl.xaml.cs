@@ -129,11 +129,15 @@ namespace X_Search
             FileAttributes fa;
             try
             {
-                // Files that vanished since tagging are skipped quietly; other I/O errors, such as
-                // access denied, still propagate.
+                // Files that vanished since tagging, or whose folder did, are skipped quietly; other
+                // I/O errors, such as access denied, still propagate.
                 fa = File.GetAttributes(filePath);
             }
             catch (FileNotFoundException)
+            {
+                return;
+            }
+            catch (DirectoryNotFoundException)
             {
                 return;
             }

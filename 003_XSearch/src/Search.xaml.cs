@@ -678,10 +678,9 @@ namespace X_Search
         {
             if (this.updateResultsFolder != null)
             {
-                // A running background thread reports Background rather than Running in
-                // ThreadState, so both are tested before aborting.
-                if (this.updateResultsFolder.ThreadState == System.Threading.ThreadState.Running ||
-                    this.updateResultsFolder.ThreadState == System.Threading.ThreadState.Background)
+                // ThreadState is a set of flags (a background thread that waits reports Background
+                // and WaitSleepJoin), so a thread that has not ended is aborted whatever its state.
+                if (this.updateResultsFolder.IsAlive)
                 {
                     this.updateResultsFolder.Abort();
                 }
@@ -1126,7 +1125,6 @@ namespace X_Search
                 {
                     if (!file.Tags.Contains(tagUI))
                     {
-                        this.manualContext.SelectedItems.Tags.Add(tagUI);
                         file.Tags.Add(tagUI);
                         
                     }

@@ -85,16 +85,16 @@ namespace X_Search
                         {
                             e.Handled = true;
                             // X-Import is started by name, so it has to be findable from the
-                            // working directory or PATH. The path is passed unquoted as its
-                            // argument.
-                            new Process
+                            // working directory or PATH. The path is quoted, so that a path with
+                            // spaces stays one argument.
+                            using (var import = new Process
                             {
                                 StartInfo =
                                     {
                                         FileName = "X-Import", 
-                                        Arguments = dirMeta.FullPath
+                                        Arguments = "\"" + dirMeta.FullPath + "\""
                                     }
-                            }.Start();
+                            }) import.Start();
                         }
                     }
                     break;
