@@ -3,14 +3,17 @@ using System;
 using System.Linq;
 using System.Collections.Specialized;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 
 namespace X_Tagger.BL
 {
     /// <summary>
     /// Tag query state: changing Tags recomputes the matching files and the related tags.
     /// </summary>
-    public class Selection
+    public class Selection : INotifyPropertyChanged
     {
+        public event PropertyChangedEventHandler PropertyChanged;
+
         public Selection()
         {
             _relatedTags = new ObservableCollection<TagUI>();
@@ -45,9 +48,11 @@ namespace X_Tagger.BL
                 return;
             }
 
-            // Results is replaced with a new instance rather than refilled, so bindings held to
-            // the old collection do not see the new files.
+            // Results is replaced with a new instance rather than refilled, so handlers held on the
+            // old collection do not see the new files; PropertyChanged tells bindings to read it.
             _results = new ObservableCollection<XTagger.DAL.FileMetaSystemInfo>(XTagger.DAL.Manager.Instance.GetFiles(_tags.ToArray()));
+            if (PropertyChanged != null)
+                PropertyChanged(this, new PropertyChangedEventArgs("Results"));
 
             var newRelatedTags = XTagger.DAL.Manager.Instance.GetAssociatedTags(_tags.ToArray<XTagger.DAL.Tag>()).ConvertAll(Utilities.TagToTagUI);
             // RelatedTags keeps its instance and is refilled, so bindings stay attached.
