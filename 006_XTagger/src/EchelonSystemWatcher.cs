@@ -14,6 +14,7 @@ namespace X_Tagger
     public class EchelonSystemWatcher : IDisposable
     {
         private List<ShellObjectWatcher> _watchers = new List<ShellObjectWatcher>();
+        private FileSystemWatcher _driveWatcher;
         /// <summary>
         /// These fields are static, so every instance shares one pending deletion. A newer deletion
         /// replaces an older one before it can be paired.
@@ -37,15 +38,26 @@ namespace X_Tagger
             watcher.Created += new FileSystemEventHandler(fswatcher_Created);
             watcher.Deleted += new FileSystemEventHandler(fswatcher_Deleted);
             watcher.EnableRaisingEvents = true;
+            _driveWatcher = watcher;
         }
 
         void fswatcher_Renamed(object sender, RenamedEventArgs e)
         {
-            FileMeta curFile = Manager.Instance.GetFile(e.OldFullPath) as FileMeta;
+            FileMetaSystemInfo curFile = Manager.Instance.GetFile(e.OldFullPath);
             if (curFile != null)
             {
                 curFile.FullPath = e.FullPath;
                 curFile.Save();
+            }
+
+            // A renamed folder takes along the records stored beneath it, catalogued or not.
+            if (Directory.Exists(e.FullPath))
+            {
+                foreach (FileMetaSystemInfo item in Manager.Instance.GetFilesByDirPath(e.OldFullPath))
+                {
+                    item.Path = e.FullPath + item.Path.Substring(e.OldFullPath.Length);
+                    item.Save();
+                }
             }
         }
 
@@ -54,7 +66,7 @@ namespace X_Tagger
         {
             // Skips the tagging database's own journal file, so the database's writes are not
             // recorded as user file changes.
-            if (e.FullPath == "C:\\Users\\jdoe\\AppData\\Local\\Change\\X-Tagger\\xtagger.s3db-journal")
+            if (e.FullPath == DataAccess.DataFileName + "-journal")
                 return;
 
             _deletedPath = Path.GetDirectoryName(e.FullPath);
@@ -66,7 +78,7 @@ namespace X_Tagger
 
         void fswatcher_Created(object sender, FileSystemEventArgs e)
         {
-            if (e.FullPath == "C:\\Users\\jdoe\\AppData\\Local\\Change\\X-Tagger\\xtagger.s3db-journal")
+            if (e.FullPath == DataAccess.DataFileName + "-journal")
                 return;
 
             if (e.FullPath != null)
@@ -156,7 +168,7 @@ namespace X_Tagger
                     file = Manager.Instance.TryGetFile(e.Path);
                     // Uses the parent folder's name as the tag. For example, "C:\x\Projects\a.lnk"
                     // gives "Projects".
-                    String filename = Path.GetFileNameWithoutExtension(Path.GetDirectoryName(e.Path));
+                    String filename = Path.GetFileName(Path.GetDirectoryName(e.Path));
                     Tag tag = Manager.Instance.GetTag(filename);
 
                     // Creates and registers the tag when none is found under that name.
@@ -205,11 +217,11 @@ namespace X_Tagger
 
                 if (part.Length > 0)
                 {
-                    item.Path = path.TrimEnd('\'') + '\\' + part;
+                    item.Path = path.TrimEnd('\\') + part;
                 }
                 else
                 {
-                    item.Path = path.TrimEnd('\'');
+                    item.Path = path.TrimEnd('\\');
                 }
 
                 item.Save();
@@ -268,11 +280,11 @@ namespace X_Tagger
                 string substring = item.Path.Substring(e.Path.Length);
                 if (substring.Length > 0)
                 {
-                    item.Path = e.NewPath.TrimEnd('\'') + '\\' + substring;
+                    item.Path = e.NewPath.TrimEnd('\\') + substring;
                 }
                 else
                 {
-                    item.Path = e.NewPath.TrimEnd('\'');
+                    item.Path = e.NewPath.TrimEnd('\\');
                 }
                 item.Save();
             }
@@ -335,6 +347,7 @@ namespace X_Tagger
 
         public void Dispose()
         {
+            _driveWatcher.Dispose();
             if (_watchers != null)
             {
                 foreach (ShellObjectWatcher watcher in _watchers)
