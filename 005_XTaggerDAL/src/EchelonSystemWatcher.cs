@@ -94,11 +94,11 @@ namespace XTagger.DAL
                 // the new path unchanged.
                 if (newPath.Length > 0)
                 {
-                    file.Path = path.TrimEnd('\'') + @"\" + newPath;
+                    file.Path = path.TrimEnd('\\') + newPath;
                 }
                 else
                 {
-                    file.Path = path.TrimEnd('\'');
+                    file.Path = path.TrimEnd('\\');
                 }
 
                 file.Save(null);
@@ -130,7 +130,7 @@ namespace XTagger.DAL
                     // récupérer le ShellObject original
                     fileMetaSystemInfo = Manager.Instance.TryGetFile(e.Path);
                     // ajout tag (nom dossier sans préfixe)
-                    string tagName = Path.GetFileNameWithoutExtension(Path.GetDirectoryName(e.Path));
+                    string tagName = Path.GetFileName(Path.GetDirectoryName(e.Path));
 
                     Tag originalTag = Manager.Instance.GetTag(tagName);
                     if (originalTag == null)
@@ -187,11 +187,11 @@ namespace XTagger.DAL
                 newPath = file.Path.Substring(e.Path.Length);
                 if (newPath.Length > 0)
                 {
-                    file.Path = e.NewPath.TrimEnd('\'') + @"\" + newPath;
+                    file.Path = e.NewPath.TrimEnd('\\') + newPath;
                 }
                 else
                 {
-                    file.Path = e.NewPath.TrimEnd('\'');
+                    file.Path = e.NewPath.TrimEnd('\\');
                 }
                 
                 file.Save(null);
@@ -218,7 +218,7 @@ namespace XTagger.DAL
                     // récupérer le ShellObject original
                     fileMetaSystemInfo = Manager.Instance.TryGetFile(e.Path);
                     // ajout tag (nom dossier sans préfixe)
-                    string tagName = Path.GetFileNameWithoutExtension(Path.GetDirectoryName(e.Path));
+                    string tagName = Path.GetFileName(Path.GetDirectoryName(e.Path));
 
                     Tag originalTag = Manager.Instance.GetTag(tagName);
                     if (originalTag == null)
