@@ -157,7 +157,7 @@ namespace XTagger.DAL
         /// subfolders are included too. Path values are quoted with double quotes, so the escaping
         /// doubles double quotes.
         /// </summary>
-        internal List<FileMetaSystemInfo> GetFilesByDirPath(string p)
+        internal List<FileMetaSystemInfo> GetFilesByDirPath(string path)
         {
             List<FileMetaSystemInfo> mySearchResults = new List<FileMetaSystemInfo>();
 
@@ -167,7 +167,7 @@ namespace XTagger.DAL
 
                 // The trailing % makes this a prefix match; any % or _ inside the given path still
                 // acts as a LIKE wildcard.
-                string cmdSelect = string.Format("select * from FILE where PATH like \"{0}%\";", EscapeSql(p, "\""));
+                string cmdSelect = string.Format("select * from FILE where PATH like \"{0}%\";", EscapeSql(path, "\""));
                 DataTable tableBrowsedFiles = dbExec.GetDataTable(cmdSelect);
                 foreach (DataRow row in tableBrowsedFiles.Rows)
                 {
@@ -713,7 +713,7 @@ namespace XTagger.DAL
         {
             FileMetaSystemInfo fileMetaSystemInfo = new FileMetaSystemInfo();
             FileMetaSystemInfo dbFile = fileMetaSystemInfo.GetNew(fileSystemInfo);
-            return NewFile(dbFile as FileMetaSystemInfo);
+            return NewFile(dbFile);
         }
 
 
@@ -1096,12 +1096,12 @@ namespace XTagger.DAL
             }
         }
 
-        private void DeleteQSTags(int p, int p_2)
+        private void DeleteQSTags(int qsId, int tagId)
         {
             try
             {
                 SQLiteDatabase dbModify = new SQLiteDatabase(ConnStr);
-                dbModify.Delete("QS_TAG", String.Format("{0}.{1} = {2} AND {0}.{3} = {4}", "QS_TAG", "QS_ID",p, "TAG_ID", p_2));
+                dbModify.Delete("QS_TAG", String.Format("{0}.{1} = {2} AND {0}.{3} = {4}", "QS_TAG", "QS_ID",qsId, "TAG_ID", tagId));
             }
             catch (System.Exception)
             {
@@ -1462,12 +1462,12 @@ namespace XTagger.DAL
             return true;
          }
 
-        private void DeleteNoteTags(int p, int p_2)
+        private void DeleteNoteTags(int noteId, int tagId)
         {
             try
             {
                 SQLiteDatabase dbModify = new SQLiteDatabase(ConnStr);
-                dbModify.Delete("NOTE_TAG", String.Format("{0}.{1} = {2} AND {0}.{3} = {4}", "NOTE_TAG", "NOTE_ID", p, "TAG_ID", p_2));
+                dbModify.Delete("NOTE_TAG", String.Format("{0}.{1} = {2} AND {0}.{3} = {4}", "NOTE_TAG", "NOTE_ID", noteId, "TAG_ID", tagId));
             }
             catch (System.Exception)
             {
