@@ -41,10 +41,10 @@ namespace X_Search
         {
             try
             {
-                var currentMajorVersion = GetWebResponse(currentVersion).Trim('"');
-                var currentMinorVersion = new Version(currentMajorVersion);
+                var latestVersionText = GetWebResponse(currentVersion).Trim('"');
+                var latestVersion = new Version(latestVersionText);
                 var thisVersion = Application.ResourceAssembly.GetName().Version;
-                if (currentMinorVersion > thisVersion)
+                if (latestVersion > thisVersion)
                 {
                     return true;
                 }

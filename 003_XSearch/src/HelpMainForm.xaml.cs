@@ -33,7 +33,7 @@ namespace X_Search
         private Popup _import;
 
         // Search help
-        private Popup _seachFiles;
+        private Popup _searchFiles;
         private Popup _selectedTags;
         private Popup _clearSearch;
 

@@ -119,10 +119,10 @@ namespace X_Search
         public void CloseWizard()
         {
             var wizardEndForm = new WizardEndForm { Owner = _searchForm };
-            var _popupTimer = new DispatcherTimer(DispatcherPriority.Normal);
-            _popupTimer.Interval = TimeSpan.FromMilliseconds(2500);
-            _popupTimer.Tick += delegate {
-                    _popupTimer.Stop();
+            var popupTimer = new DispatcherTimer(DispatcherPriority.Normal);
+            popupTimer.Interval = TimeSpan.FromMilliseconds(2500);
+            popupTimer.Tick += delegate {
+                    popupTimer.Stop();
                     wizardEndForm.ShowDialog();
                     PopupManager.CloseAllPopup();
                     if (wizardEndForm.DialogResult != null)
@@ -135,7 +135,7 @@ namespace X_Search
                     }
                     IsActive = false;
                 };
-            _popupTimer.Start();
+            popupTimer.Start();
         }
 
         #endregion

@@ -46,9 +46,9 @@ namespace X_Search
                         break;
                     }
                     //don't want to drop file to import, only directory
-                    DirectoryMeta dmm = Manager.Instance.TryGetFile(shcol[0]) as DirectoryMeta;
+                    DirectoryMeta directoryMeta = Manager.Instance.TryGetFile(shcol[0]) as DirectoryMeta;
                     // Anything that is not a DirectoryMeta, including plain files, is refused.
-                    if (dmm ==null)
+                    if (directoryMeta ==null)
                     {
                         MessageBox.Show("Drop a single folder to import it");
                         break;
@@ -57,7 +57,7 @@ namespace X_Search
                     e.Handled = true;
                     
                     //get the full path or aqbsolute one
-                    string path = ((FileMetaSystemInfo)dmm).FullPath ?? string.Empty;
+                    string path = directoryMeta.FullPath ?? string.Empty;
                     // A trailing backslash before the closing quote would escape it, so it is
                     // doubled: C:\ becomes "C:\\", read as C:\.
                     if (path.EndsWith("\\"))

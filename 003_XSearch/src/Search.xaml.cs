@@ -2351,11 +2351,11 @@ namespace X_Search
         
         private void AddNoteBtn_Click(object sender, RoutedEventArgs e)
         {
-            noteControl p = new noteControl();
+            noteControl noteView = new noteControl();
 
             Note n = new Note();
             n.Tags.AddRange(this.mainSearch.Tags.ToArray());
-            p.Note = n;
+            noteView.Note = n;
         }
 
         /// <summary>

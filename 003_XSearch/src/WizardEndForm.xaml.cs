@@ -46,8 +46,8 @@ namespace X_Search
 
             // The import window is shown modeless and owned by the main window, so it stays open
             // after this dialog closes.
-            Window savSearchForm = new ImportDrop() { Owner = Application.Current.MainWindow };
-            savSearchForm.Show();
+            Window importDrop = new ImportDrop() { Owner = Application.Current.MainWindow };
+            importDrop.Show();
 
             DialogResult = false;
         }
