@@ -126,19 +126,17 @@ namespace X_Search
 
         /// <summary>
         /// The results popup is opened from a new null popup and not from _sectionResults, so each
-        /// call builds a new one. The tree view popup is only held in a local variable.
+        /// call builds a new one. The tree view popup is not kept.
         /// </summary>
         private void ShowHelpSectionResults()
         {
             _helpPopupManager.CloseAllPopup();
 
-            Popup popup = null;
-            _sectionResults = _helpPopupManager.OpenPopup(popup, "Results section",
+            _sectionResults = _helpPopupManager.OpenPopup(null, "Results section",
                         "In the search view, this area will contain the items associated with the tags in the selection section",
                         _helpPopupManager.HelpedForm.resultsAnchor, PlacementMode.Center);
 
-            Popup popup2 = null;
-            popup2 = _helpPopupManager.OpenPopup(popup2, "Tree view",
+            _helpPopupManager.OpenPopup(null, "Tree view",
                         "In the tree view, you can navigate your computer and edit, in the details view, the tags association of the selected items",
                         _helpPopupManager.HelpedForm.treeViewAnchor, PlacementMode.Top);
         }

@@ -52,9 +52,8 @@ namespace X_Search
         public void FirstStep()
         {
             // Show Help Panels
-            Popup p1 = null, p2 = null;
-            PopupManager.OpenPopup(p1, "Create a tag", "Type a tag (keyword) you would like to associate to files, folders or applications", _searchForm.createTagBtn, PlacementMode.Right, new Point());
-            PopupManager.OpenPopup(p2, "Drop a file in the tags panel", "Drop a files, folders or applications in the tags panel to open the edit form", _searchForm.allTagsLV, PlacementMode.Right, new Point(0, 60));
+            PopupManager.OpenPopup(null, "Create a tag", "Type a tag (keyword) you would like to associate to files, folders or applications", _searchForm.createTagBtn, PlacementMode.Right, new Point());
+            PopupManager.OpenPopup(null, "Drop a file in the tags panel", "Drop a files, folders or applications in the tags panel to open the edit form", _searchForm.allTagsLV, PlacementMode.Right, new Point(0, 60));
         }
 
         public void AddTagToFile()
@@ -62,13 +61,12 @@ namespace X_Search
             PopupManager.CloseAllPopup();
 
             //in the tag panel
-            Popup p1 = null, p2 = null;
-            PopupManager.OpenPopup(p2, "Drop a file in the tag panel", "Drop a files, folders or applications in the tags panel to open the edit form", _searchForm.allTagsLV, PlacementMode.Top, new Point());
+            PopupManager.OpenPopup(null, "Drop a file in the tag panel", "Drop a files, folders or applications in the tags panel to open the edit form", _searchForm.allTagsLV, PlacementMode.Top, new Point());
 
             PopupManager.HelpedForm.OpenDetailsView();
             PopupManager.HelpedForm.treeViewPanel.IsSelected = true;
             //or in details view
-            PopupManager.OpenPopup(p1, "or select an item", "Select the files, folders or applications you wish to edit their tags association", _searchForm.resultsTopAnchor, PlacementMode.Top, new Point());
+            PopupManager.OpenPopup(null, "or select an item", "Select the files, folders or applications you wish to edit their tags association", _searchForm.resultsTopAnchor, PlacementMode.Top, new Point());
 
 
         }
@@ -76,15 +74,14 @@ namespace X_Search
         public void AddTagToSelection()
         {
             PopupManager.CloseAllPopup();
-            Popup p1 = null, p2 = null;
 
             PopupManager.HelpedForm.searchViewPanel.IsSelected = true;
 
             // double click to open the selection
-            PopupManager.OpenPopup(p1, "Double-Click a tag", "Double-Click on a tag to add it to the selection section and launch a search", _searchForm.allTagsLV, PlacementMode.Top, new Point());
+            PopupManager.OpenPopup(null, "Double-Click a tag", "Double-Click on a tag to add it to the selection section and launch a search", _searchForm.allTagsLV, PlacementMode.Top, new Point());
 
             //Drop to open the selection
-            PopupManager.OpenPopup(p2, "Drop a tag", "Drop a tag from the tags panel to launch a search", _searchForm.selectedTagsLV, PlacementMode.Bottom, new Point());
+            PopupManager.OpenPopup(null, "Drop a tag", "Drop a tag from the tags panel to launch a search", _searchForm.selectedTagsLV, PlacementMode.Bottom, new Point());
         }
 
         internal void WindowLocationChanged()
@@ -95,25 +92,22 @@ namespace X_Search
         public void CreateTagOnDrop()
         {
             PopupManager.CloseAllPopup();
-            Popup p1 = null, p2 = null;
             //create the tag
-            PopupManager.OpenPopup(p1, "Create a tag", "Type a tag (keyword) you would like to associate to files, folders or applications", _searchForm.createTagBtn, PlacementMode.Right, new Point());
+            PopupManager.OpenPopup(null, "Create a tag", "Type a tag (keyword) you would like to associate to files, folders or applications", _searchForm.createTagBtn, PlacementMode.Right, new Point());
             //save
-            PopupManager.OpenPopup(p2, "Save the modifications", "Click on the + to save your modifications. The specific modifications made will be shown when your mouse will be over it", _searchForm.onTagDropPopup_SaveBtn, PlacementMode.Bottom, new Point(0, -20));
+            PopupManager.OpenPopup(null, "Save the modifications", "Click on the + to save your modifications. The specific modifications made will be shown when your mouse will be over it", _searchForm.onTagDropPopup_SaveBtn, PlacementMode.Bottom, new Point(0, -20));
         }
 
         public void EditAssociationInDetailsView()
         {
             PopupManager.CloseAllPopup();
-            Popup p1 = null;
-            p1 = PopupManager.OpenPopup(p1, "The details view", "Edit the associated tags by dragging and dropping a tag from the tags panel", PopupManager.HelpedForm.selectedItemTags, PlacementMode.Top, new Point());
+            PopupManager.OpenPopup(null, "The details view", "Edit the associated tags by dragging and dropping a tag from the tags panel", PopupManager.HelpedForm.selectedItemTags, PlacementMode.Top, new Point());
         }
 
         public void OnShowResults()
         {
             PopupManager.CloseAllPopup();
-            Popup p1 = null;
-            PopupManager.OpenPopup(p1, "Search view", "In this view, you will find the items associated with all the tags in the selection section", _searchForm.resultsTopAnchor, PlacementMode.Top, new Point());
+            PopupManager.OpenPopup(null, "Search view", "In this view, you will find the items associated with all the tags in the selection section", _searchForm.resultsTopAnchor, PlacementMode.Top, new Point());
         }
 
         public void CloseWizard()

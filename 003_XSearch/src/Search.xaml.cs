@@ -280,7 +280,7 @@ namespace X_Search
             {
                 return true;
             }
-            if ((tagUI).Name.ToLower().StartsWith(str.ToLower()))
+            if (tagUI.Name.ToLower().StartsWith(str.ToLower()))
             {
                 return true;
             }
@@ -300,7 +300,7 @@ namespace X_Search
             {
                 return true;
             }
-            if ((file).Name.ToLower().StartsWith(str.ToLower()))
+            if (file.Name.ToLower().StartsWith(str.ToLower()))
             {
                 return true;
             }

@@ -59,7 +59,7 @@ namespace X_Search
         }
         private void removeSearchSelectedTags(TagUI tagUI)
         {
-            Note.Tags.Remove((Tag)tagUI);
+            Note.Tags.Remove(tagUI);
             tagNoteArea.Items.Refresh();
         }
 
@@ -99,9 +99,9 @@ namespace X_Search
             if (e.Data.GetDataPresent("XTTagData"))
             {
                 TagUI tag = e.Data.GetData("XTTagData") as TagUI;
-                if (Note.Tags.Contains((Tag)tag))
+                if (Note.Tags.Contains(tag))
                     return;
-                Note.Tags.Add((Tag)tag);
+                Note.Tags.Add(tag);
                 tagNoteArea.Items.Refresh();
             }
         }

@@ -33,15 +33,12 @@ namespace XSearch
             // ShowDialog here runs on whichever thread raised the exception; the process still
             // terminates after this handler returns.
             Exception e = (Exception)args.ExceptionObject;
-            String s = String.Format("DomainHandler caught an unhandled exception: {0}", e.Message);
             ErrorForm error = new ErrorForm(e);
             error.ShowDialog();
         }
 
         void App_DispatcherUnhandledException(object sender, System.Windows.Threading.DispatcherUnhandledExceptionEventArgs e)
         {
-            String s = String.Format("App_DispatcherUnhandledException caught an unhandled exception : {0}", e.Exception.Message);
-
             ErrorForm error = new ErrorForm(e.Exception);
             error.ShowDialog();
 
